@@ -1077,26 +1077,186 @@ namespace UCM_PANEL
             }
         }
 
-        [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        /// <summary>
+        /// Fills the UCM block from the driver and lists each board by its name, in the block's
+        /// order, so BoardSelection's index is the board's index for UCM_Open.
+        /// </summary>
+        unsafe void ScanForDevices()
         {
-            // ht() runs only on an explicit dispose. base.Dispose(true) sits in finally, so it
-            // still runs if ht() throws.
-            if (A_0)
+            int Found;
+            toolStripStatusLabel1.Text = "UCM_ScanDevices()";
+            // The UCM block holds 8 entries.
+            if (UCMStatusNOK((uint)Module1.UCM_ScanDevices(UCM, 8, &Found)))
             {
-                try
+                return;
+            }
+            BoardSelection.Items.Clear();
+            for (int index = 0; index < Found; index++)
+            {
+                BoardSelection.Items.Add(new string(UCM[index].Name));
+            }
+            statusStrip.BackColor = defBackColorStatusStrip;
+            Text = defPanelTitle;
+        }
+
+        unsafe void timer1_Tick(object sender, EventArgs e)
+        {
+            // DialogShownEvent sets ScanCounter to 10, so the first scan runs on the tenth tick
+            // after the panel shows; at 0 and below nothing is counted.
+            if (ScanCounter > 0)
+            {
+                ScanCounter--;
+                if (ScanCounter == 0)
                 {
-                    this.ht();
+                    ScanForDevices();
                 }
-                finally
-                {
-                    base.Dispose(true);
-                }
+            }
+
+            if (Module1.UCMhandle == 0)
+            {
+                return;
+            }
+
+            uint ISOInReg, STATReg, TTLReg;
+            if (UCMStatusNOK((uint)Module1.UCM_GetIsolatedIN(Module1.UCMhandle, &ISOInReg))
+                || UCMStatusNOK((uint)Module1.UCM_GetStatus(Module1.UCMhandle, &STATReg))
+                || UCMStatusNOK((uint)Module1.UCM_GetTTL(Module1.UCMhandle, &TTLReg)))
+            {
+                EnableButtons(false);
+                return;
+            }
+            SetCheckStateIN(ISOInReg);
+            SetCheckStateSTAT(STATReg);
+            SetCheckStateTTL(TTLReg);
+        }
+
+        unsafe void OpenDriver_Click(object sender, EventArgs e)
+        {
+            int Handle;
+            Module1.UCMSelected = BoardSelection.SelectedIndex;
+            toolStripStatusLabel1.Text = "UCM_Open()";
+            // The driver refuses an index that is no board, -1 (nothing selected) included.
+            if (UCMStatusNOK((uint)Module1.UCM_Open(Module1.UCMSelected, &Handle)))
+            {
+                return;
+            }
+            Module1.UCMhandle = Handle;
+
+            ST_UCMInfo* Board = &UCM[Module1.UCMSelected];
+            string Name = new string(Board->Name);
+            if (Name.Contains("SSC"))
+            {
+                SetLabelsSSC();
             }
             else
             {
-                base.Dispose(false);
+                SetDefaultLabels();
             }
+            BoardInfo.Text = string.Format("#{0} {1}  S/N {2}  V{3:X}", Board->Slot, Name, Board->Serial, Board->Version);
+            BoardInfo.BackColor = Color.LightGreen;
+            Text = defPanelTitle + " - " + Name;
+            statusStrip.BackColor = defBackColorStatusStrip;
+            EnableButtons(true);
+
+            if (CHECKResetAfterOpen.Checked)
+            {
+                OUT_OFF_Click(sender, e);
+                OD_OFF_Click(sender, e);
+                return;
+            }
+
+            uint ISOOutReg, ODReg;
+            toolStripStatusLabel1.Text = "UCM_GetIsolatedOUT()";
+            if (UCMStatusNOK((uint)Module1.UCM_GetIsolatedOUT(Module1.UCMhandle, &ISOOutReg))
+                || UCMStatusNOK((uint)Module1.UCM_GetOpenDrainOUT(Module1.UCMhandle, &ODReg)))
+            {
+                EnableButtons(false);
+                return;
+            }
+            SetCheckStateOUT(ISOOutReg);
+            SetCheckStateOD(ODReg);
+        }
+
+        unsafe void XMBScan_Click(object sender, EventArgs e)
+        {
+            int Found;
+            toolStripStatusLabel1.Text = "UCM_XMBScan()";
+            // The XMBDevice block holds 20 entries.
+            if (UCMStatusNOK((uint)Module1.UCM_XMBScan(Module1.UCMhandle, XMBDevice, 20, &Found)))
+            {
+                EnableButtons(false);
+                return;
+            }
+            XMBBoardSelection.Items.Clear();
+            for (int index = 0; index < Found; index++)
+            {
+                XMBBoardSelection.Items.Add("Slot " + XMBDevice[index].Slot + ": " + new string(XMBDevice[index].Name));
+            }
+        }
+
+        void XMBRead_Click(object sender, EventArgs e)
+        {
+            XMBAccess(false, false);
+        }
+
+        void XMBWrite_Click(object sender, EventArgs e)
+        {
+            XMBAccess(true, false);
+        }
+
+        void XMBReadSPI_Click(object sender, EventArgs e)
+        {
+            XMBAccess(false, true);
+        }
+
+        void XMBWriteSPI_Click(object sender, EventArgs e)
+        {
+            XMBAccess(true, true);
+        }
+
+        /// <summary>
+        /// Reads or writes register XMBRegNr of the module in slot XMBSlotNr, an SPI register in
+        /// the mode selected in XMBSPImode where SPI is set. A field that ConvStringToUInt32
+        /// refuses sends nothing; a read shows the value in hex, with the x it reads back.
+        /// </summary>
+        unsafe void XMBAccess(bool Write, bool SPI)
+        {
+            uint Slot, Reg, Value = 0;
+            bool hex;
+            if (!ConvStringToUInt32(XMBSlotNr.Text, &Slot, &hex) || !ConvStringToUInt32(XMBRegNr.Text, &Reg, &hex))
+            {
+                return;
+            }
+            if (Write && !ConvStringToUInt32(XMBValue.Text, &Value, &hex))
+            {
+                XMBValue.BackColor = Color.Tomato;
+                return;
+            }
+
+            int Status;
+            uint Mode = (uint)XMBSPImode.SelectedIndex;
+            if (SPI)
+            {
+                toolStripStatusLabel1.Text = Write ? "UCM_XMBWriteSPI()" : "UCM_XMBReadSPI()";
+                Status = Write ? Module1.UCM_XMBWriteSPI(Module1.UCMhandle, Slot, Reg, Mode, Value)
+                               : Module1.UCM_XMBReadSPI(Module1.UCMhandle, Slot, Reg, Mode, &Value);
+            }
+            else
+            {
+                toolStripStatusLabel1.Text = Write ? "UCM_XMBWrite()" : "UCM_XMBRead()";
+                Status = Write ? Module1.UCM_XMBWrite(Module1.UCMhandle, Slot, Reg, Value)
+                               : Module1.UCM_XMBRead(Module1.UCMhandle, Slot, Reg, &Value);
+            }
+            if (UCMStatusNOK((uint)Status))
+            {
+                EnableButtons(false);
+                return;
+            }
+            if (!Write)
+            {
+                XMBValue.Text = "x" + Value.ToString("X");
+            }
+            XMBValue.BackColor = Color.LightGreen;
         }
     }
 }
