@@ -219,8 +219,9 @@ namespace UCM_PANEL
 
         /// <summary>
         /// Parses plain decimal digits, or hex digits after a leading 'x' or 'X'. A "0x" prefix
-        /// takes the decimal path and returns false at the 'x'. *value is zeroed before any check,
-        /// so an empty string leaves it 0 and leaves *hex unwritten.
+        /// takes the decimal path and returns false at the 'x'. Decimal digits beyond the uint range
+        /// return false with *value 0. *value is zeroed before any check, so an empty string leaves
+        /// it 0 and leaves *hex unwritten.
         /// </summary>
         [return:MarshalAs(UnmanagedType.U1)]
         unsafe bool ConvStringToUInt32(string Text, uint* value, bool* hex)
@@ -241,8 +242,7 @@ namespace UCM_PANEL
                         return false;
                     }
                 }
-                *value = Convert.ToUInt32(Text);
-                return true;
+                return uint.TryParse(Text, out *value);
             }
 
             *hex = true;

@@ -372,9 +372,10 @@ namespace UCM_PANEL {
                 // after a successful open and never with an unset handle.
                 if (Module1.UCMhandle > 0)
                     Module1.UCM_Close(Module1.UCMhandle);
-                // The close call comes before this deletion, so the driver is finished with the
-                // card before UCM is released.
+                // The close call comes before these deletions, so the driver is finished with the
+                // card before UCM and XMBDevice are released.
                 Module1.delete(UCM);
+                Module1.delete(XMBDevice);
                 // components is null when the designer added no container-owned components, so the
                 // check avoids a NullReferenceException.
                 if (components != null)

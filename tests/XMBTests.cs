@@ -62,7 +62,7 @@ namespace UCM_PANEL.Tests
         {
             panel.Open(0);
             Access(panel, "0", "7", "x7", "XMBWrite");
-            foreach (string refused in new[] { "0x10", "" })
+            foreach (string refused in new[] { "0x10", "", "99999999999" })
             {
                 Access(panel, "0", "7", refused, "XMBWrite");
                 Assert.Equal(Color.Tomato, panel.Get<TextBox>("XMBValue").BackColor);
