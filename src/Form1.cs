@@ -245,8 +245,8 @@ namespace UCM_PANEL {
             Module1.UCMSelected = -1;
             // Both pointers are assigned here and are used as raw memory, so the form must not
             // touch them before this point.
-            UCM = (ST_UCMInfo*)Module1.hs(2144);
-            XMBDevice = (ST_UCMInfo*)Module1.hs(5360);
+            UCM = (ST_UCMInfo*)Module1.Allocate(2144);
+            XMBDevice = (ST_UCMInfo*)Module1.Allocate(5360);
 
             // The startup title is kept so the panel can fall back to it when board-specific text
             // is cleared.

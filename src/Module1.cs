@@ -12,7 +12,7 @@ namespace UCM_PANEL
         public static int UCMSelected;
 
         // Uninitialised unmanaged memory, as C++ new gave it.
-        public static void* hs(int size)
+        public static void* Allocate(int size)
         {
             return (void*)Marshal.AllocHGlobal(size);
         }
