@@ -963,9 +963,8 @@ namespace UCM_PANEL
                 {
                     // Hover and press colours change only after the device accepted the write, so
                     // they follow the last accepted state of this channel.
-                    Color CornflowerBlue = Color.CornflowerBlue;
-                    checkBox.FlatAppearance.MouseDownBackColor = CornflowerBlue;
-                    checkBox.FlatAppearance.MouseOverBackColor = CornflowerBlue;
+                    checkBox.FlatAppearance.MouseDownBackColor = Color.CornflowerBlue;
+                    checkBox.FlatAppearance.MouseOverBackColor = Color.CornflowerBlue;
                 }
             }
 
@@ -980,9 +979,8 @@ namespace UCM_PANEL
                 }
                 else
                 {
-                    Color White = Color.White;
-                    checkBox.FlatAppearance.MouseDownBackColor = White;
-                    checkBox.FlatAppearance.MouseOverBackColor = White;
+                    checkBox.FlatAppearance.MouseDownBackColor = Color.White;
+                    checkBox.FlatAppearance.MouseOverBackColor = Color.White;
                 }
             }
         }
@@ -1011,9 +1009,8 @@ namespace UCM_PANEL
                 }
                 else
                 {
-                    Color CornflowerBlue = Color.CornflowerBlue;
-                    checkBox.FlatAppearance.MouseDownBackColor = CornflowerBlue;
-                    checkBox.FlatAppearance.MouseOverBackColor = CornflowerBlue;
+                    checkBox.FlatAppearance.MouseDownBackColor = Color.CornflowerBlue;
+                    checkBox.FlatAppearance.MouseOverBackColor = Color.CornflowerBlue;
                 }
             }
 
@@ -1028,9 +1025,8 @@ namespace UCM_PANEL
                 }
                 else
                 {
-                    Color White = Color.White;
-                    checkBox.FlatAppearance.MouseDownBackColor = White;
-                    checkBox.FlatAppearance.MouseOverBackColor = White;
+                    checkBox.FlatAppearance.MouseDownBackColor = Color.White;
+                    checkBox.FlatAppearance.MouseOverBackColor = Color.White;
                 }
             }
         }
