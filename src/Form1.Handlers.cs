@@ -2,10 +2,7 @@
 
 using System;
 using System.Drawing;
-using System.Runtime.InteropServices;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using System.Runtime.ExceptionServices;
 
 namespace UCM_PANEL
 {
@@ -223,7 +220,6 @@ namespace UCM_PANEL
         /// return false with *value 0. *value is zeroed before any check, so an empty string leaves
         /// it 0 and leaves *hex unwritten.
         /// </summary>
-        [return:MarshalAs(UnmanagedType.U1)]
         unsafe bool ConvStringToUInt32(string Text, uint* value, bool* hex)
         {
             uint Num = (uint)Text.Length;
@@ -882,7 +878,6 @@ namespace UCM_PANEL
             }
         }
 
-        [return:MarshalAs(UnmanagedType.U1)]
         unsafe bool UCMStatusNOK(uint Status)
         {
             // Zero means success and leaves the status text and colour untouched, so the function

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Threading;
 
 namespace UCM_PANEL {
     public partial class Form1 : Form {
